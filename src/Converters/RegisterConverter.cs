@@ -1,3 +1,4 @@
+using LT8277.Models;
 using LT8277.Validators;
 using System;
 using System.Globalization;
@@ -50,7 +51,7 @@ namespace LT8277.Converters
                 if (calc)
                 {
                     // only when someone calls it
-                    nibble = GetCrc((ushort) sum);
+                    nibble = Lt8277Register.GetCrc((ushort) sum);
                     CrcValidationRule.CalculatedCrc = nibble;
                 }
                 
@@ -96,31 +97,6 @@ namespace LT8277.Converters
 
             // The order matches the values array Convert expects.
             return new object[] { voltage, pwmOutSe, oEn, defHighL, wdtOnOff };
-        }
-
-        /// <summary>
-        /// Bitwise remainder of the 12-bit input, padded by 3 bits. The divisor's top set bit
-        /// starts at bit 15 and moves down one place per step.
-        /// </summary>
-        ushort GetCrc(ushort input)
-        {
-            input &= 0xFFF;
-            ushort bit   = 0;
-            ushort crc   = (ushort) 0x9800;    //CRC value is 12bit
-            ushort tmp   = (ushort) (input << 3);  // pad for CRC output
-
-            for (; bit < 12; bit++)            // do the 12 bit transmission
-            {
-                // True exactly when tmp has a 1 at the divisor's top set bit, so the XOR clears
-                // it.
-                if ((tmp ^ crc) < tmp)    // if MSB = 1
-                    tmp ^= crc;           // do xor
-
-                crc >>= 1;                       // shift CRC to next lower bits
-            }
-  
-            // After the 12 steps only bits 0–3 can remain set, so the result fits the CRC nibble.
-            return (ushort) (tmp ^ 0x0001u);  // last bit should be set
         }
     }
 }
