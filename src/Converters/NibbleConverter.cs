@@ -23,7 +23,7 @@ namespace LT8277.Converters
             if (value as string == string.Empty)
                 return 0;
 
-            // The value arrives as a decimal string, the form RegisterConverter produces.
+            // The value arrives as a number, or as the decimal string RegisterConverter produces.
             var param = int.Parse(parameter as string ?? string.Empty);
 
             // a pristine crc nibble doesnt match anything, so we shove back the known value
@@ -56,7 +56,7 @@ namespace LT8277.Converters
             }
             
             // Convert stores the parsed register so that ConvertBack can splice into it later.
-            Register = uint.Parse(value as string ?? string.Empty);
+            Register = System.Convert.ToUInt32(value);
             return (byte) ((Register & mask) >> shift);
         }
 

@@ -31,6 +31,7 @@ namespace LT8277.ViewModels
         private bool _isNotInitializing;
 
         private RelayCommand _sendRegisterCommand;
+        private RelayCommand _enterKeyCommand;
         private RelayCommand _initializeCommand;
 
         private bool _default60;
@@ -551,7 +552,7 @@ namespace LT8277.ViewModels
         {
             get
             {
-                return _sendRegisterCommand ?? (_sendRegisterCommand = new RelayCommand(x =>
+                return _enterKeyCommand ?? (_enterKeyCommand = new RelayCommand(x =>
                 {
                     if (ConnectionStatus != "Connected")
                     {

@@ -1,0 +1,8 @@
+using System.Windows.Controls.Primitives;
+
+namespace LT8277.Resources
+{
+    public class SliderButton : ToggleButton
+    {
+    }
+}
