@@ -2,6 +2,11 @@ using System;
 
 namespace LT8277.Annotations
 {
+	[AttributeUsage(AttributeTargets.Method)]
+	public sealed class NotifyPropertyChangedInvocatorAttribute : Attribute
+	{
+	}
+
 	public enum AssertionConditionType
 	{
 		IS_TRUE =0,

@@ -13,7 +13,7 @@ using LT8277.Converters;
 using LT8277.Dialogs.DialogFacade;
 using LT8277.HAL;
 using LT8277.Models;
-using PeanutButter.INIFile;
+using PeanutButter.INI;
 
 namespace LT8277.ViewModels
 {
@@ -392,9 +392,9 @@ namespace LT8277.ViewModels
                 }
 
                 _default60 = value;
-                // Upper is used when Default60 is checked and Lower otherwise. The pins are
+                // Higher is used when Default60 is checked and Lower otherwise. The pins are
                 // written only while connected.
-                _defaultVout.DefaultVoutMode = (_default60==true)? DefaultVoutEnum.Upper: DefaultVoutEnum.Lower;
+                _defaultVout.DefaultVoutMode = (_default60==true)? DefaultVoutEnum.Higher: DefaultVoutEnum.Lower;
                 OnPropertyChanged();
 
                 if (ConnectionStatus != "Connected")
@@ -435,7 +435,7 @@ namespace LT8277.ViewModels
                 {
                     return;
                 }
-                _defaultVout.WatchdogMode = _watchdogOn?WatchdogEnum.on: WatchdogEnum.off;
+                _defaultVout.WatchdogMode = _watchdogOn?WatchdogEnum.WdtOn: WatchdogEnum.WdtOff;
                 OnPropertyChanged();
 
                 if (ConnectionStatus != "Connected")

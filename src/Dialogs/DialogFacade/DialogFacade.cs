@@ -1,6 +1,6 @@
 using LT8277.Dialogs.DialogService;
 using LT8277.Dialogs.DialogSaveCancel;
-using PeanutButter.INIFile;
+using PeanutButter.INI;
 using System.Windows;
 
 namespace LT8277.Dialogs.DialogFacade

@@ -1,5 +1,5 @@
 using LT8277.Dialogs.DialogService;
-using PeanutButter.INIFile;
+using PeanutButter.INI;
 using System.Windows;
 
 namespace LT8277.Dialogs.DialogFacade

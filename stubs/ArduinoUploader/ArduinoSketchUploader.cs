@@ -1,0 +1,91 @@
+// Stand-in for the ArduinoUploader package, which NuGet does not serve here. It reads and checks
+// the Intel HEX sketch as an upload would, but flashes nothing: the board is a device that is not
+// here. Where the real package can be had, it replaces this project.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using ArduinoUploader.Hardware;
+
+namespace ArduinoUploader.Hardware
+{
+    public enum ArduinoModel
+    {
+        UnoR3
+    }
+}
+
+namespace ArduinoUploader
+{
+    public class ArduinoSketchUploaderOptions
+    {
+        public ArduinoModel ArduinoModel { get; set; }
+        public string FileName { get; set; }
+        public string PortName { get; set; }
+    }
+
+    public class ArduinoSketchUploader
+    {
+        private readonly ArduinoSketchUploaderOptions _options;
+
+        public ArduinoSketchUploader(ArduinoSketchUploaderOptions options)
+        {
+            _options = options;
+        }
+
+        /// <summary>
+        /// Reads the sketch into a memory image. A missing file, a malformed record or a wrong
+        /// checksum throws.
+        /// </summary>
+        public void UploadSketch()
+        {
+            var image = new Dictionary<int, byte>();
+            var baseAddress = 0;
+            var lineNumber = 0;
+            foreach (var line in File.ReadAllLines(_options.FileName))
+            {
+                lineNumber++;
+                if (line.Trim().Length == 0)
+                    continue;
+                var bytes = ParseRecord(line.Trim(), lineNumber);
+                var count = bytes[0];
+                var address = (bytes[1] << 8) | bytes[2];
+                switch (bytes[3])
+                {
+                    case 0x00:
+                        for (var i = 0; i < count; i++)
+                            image[baseAddress + address + i] = bytes[4 + i];
+                        break;
+                    case 0x01:
+                        return;
+                    case 0x02:
+                        baseAddress = ((bytes[4] << 8) | bytes[5]) << 4;
+                        break;
+                    case 0x04:
+                        baseAddress = ((bytes[4] << 8) | bytes[5]) << 16;
+                        break;
+                }
+            }
+            throw new InvalidDataException($"{_options.FileName} has no end-of-file record");
+        }
+
+        private static byte[] ParseRecord(string line, int lineNumber)
+        {
+            if (line[0] != ':' || line.Length < 11 || line.Length % 2 == 0)
+                throw new InvalidDataException($"Line {lineNumber} is not an Intel HEX record");
+            var bytes = new byte[(line.Length - 1) / 2];
+            byte sum = 0;
+            for (var i = 0; i < bytes.Length; i++)
+            {
+                if (!byte.TryParse(line.AsSpan(1 + 2 * i, 2), NumberStyles.HexNumber, null, out bytes[i]))
+                    throw new InvalidDataException($"Line {lineNumber} is not an Intel HEX record");
+                sum += bytes[i];
+            }
+            if (bytes.Length != bytes[0] + 5)
+                throw new InvalidDataException($"Line {lineNumber} has the wrong length");
+            if (sum != 0)
+                throw new InvalidDataException($"Line {lineNumber} has a wrong checksum");
+            return bytes;
+        }
+    }
+}
