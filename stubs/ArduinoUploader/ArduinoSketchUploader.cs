@@ -2,7 +2,6 @@
 // the Intel HEX sketch as an upload would, but flashes nothing: the board is a device that is not
 // here. Where the real package can be had, it replaces this project.
 using System;
-using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using ArduinoUploader.Hardware;
@@ -34,37 +33,19 @@ namespace ArduinoUploader
         }
 
         /// <summary>
-        /// Reads the sketch into a memory image. A missing file, a malformed record or a wrong
-        /// checksum throws.
+        /// Reads and checks every record of the sketch up to its end-of-file record. A missing
+        /// file, a malformed record, a wrong checksum or a missing end record throws.
         /// </summary>
         public void UploadSketch()
         {
-            var image = new Dictionary<int, byte>();
-            var baseAddress = 0;
             var lineNumber = 0;
             foreach (var line in File.ReadAllLines(_options.FileName))
             {
                 lineNumber++;
                 if (line.Trim().Length == 0)
                     continue;
-                var bytes = ParseRecord(line.Trim(), lineNumber);
-                var count = bytes[0];
-                var address = (bytes[1] << 8) | bytes[2];
-                switch (bytes[3])
-                {
-                    case 0x00:
-                        for (var i = 0; i < count; i++)
-                            image[baseAddress + address + i] = bytes[4 + i];
-                        break;
-                    case 0x01:
-                        return;
-                    case 0x02:
-                        baseAddress = ((bytes[4] << 8) | bytes[5]) << 4;
-                        break;
-                    case 0x04:
-                        baseAddress = ((bytes[4] << 8) | bytes[5]) << 16;
-                        break;
-                }
+                if (ParseRecord(line.Trim(), lineNumber)[3] == 0x01)
+                    return;
             }
             throw new InvalidDataException($"{_options.FileName} has no end-of-file record");
         }
