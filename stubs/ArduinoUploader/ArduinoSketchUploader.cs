@@ -42,9 +42,10 @@ namespace ArduinoUploader
             foreach (var line in File.ReadAllLines(_options.FileName))
             {
                 lineNumber++;
-                if (line.Trim().Length == 0)
+                var record = line.Trim();
+                if (record.Length == 0)
                     continue;
-                if (ParseRecord(line.Trim(), lineNumber)[3] == 0x01)
+                if (ParseRecord(record, lineNumber)[3] == 0x01)
                     return;
             }
             throw new InvalidDataException($"{_options.FileName} has no end-of-file record");
