@@ -21,7 +21,7 @@ namespace LT8277.Converters
         /// Volts per count: (72.5 − 9) / 127 = 0.5. It is computed per instance at construction, so
         /// later changes to Min, Max or Counts miss existing instances.
         /// </summary>
-        private readonly double _countsPerVolt = (RegisterConverter.Max - RegisterConverter.Min) / RegisterConverter.Counts;
+        private readonly double _voltsPerCount = (RegisterConverter.Max - RegisterConverter.Min) / RegisterConverter.Counts;
 
         public object Convert(Object[] values, Type targetType, object parameter, CultureInfo culture)
         {            
@@ -34,7 +34,7 @@ namespace LT8277.Converters
             try
             {
                 // values[0] is the double voltage amount in the O text box
-                var val       = (ushort) ((((double) values[0]) - RegisterConverter.Min) / _countsPerVolt);
+                var val       = (ushort) ((((double) values[0]) - RegisterConverter.Min) / _voltsPerCount);
                 var wdtOnOff  = ((bool) values[4] ? 1 : 0);
                 var defHighL  = ((bool) values[3] ? 1 : 0);
                 var oEn       = ((bool) values[2] ? 1 : 0);
@@ -51,7 +51,7 @@ namespace LT8277.Converters
                 if (calc)
                 {
                     // only when someone calls it
-                    nibble = Lt8277Register.GetCrc((ushort) sum);
+                    nibble = Lt8277Register.GetCrc(sum);
                     CrcValidationRule.CalculatedCrc = nibble;
                 }
                 
@@ -69,7 +69,7 @@ namespace LT8277.Converters
 
                 return final.ToString();
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 // Any bad binding value, such as an unset or mistyped entry, yields "0" instead of
                 // an exception.
@@ -84,10 +84,10 @@ namespace LT8277.Converters
             var wdtOnOff = (val &  0b10000000000) > 0;
             var defHighL = (val &  0b01000000000) > 0;
             var oEn      = (val &  0b00100000000) > 0;
-            var pwmOutSe = (val &  0b00010000000) > 0;
+            var pwmOutSel = (val &  0b00010000000) > 0;
             // Only the low 7 bits hold the voltage, and the CRC nibble is ignored. The result is
             // clamped to Min..Max.
-            var voltage  =  RegisterConverter.Min + (val & 0b01111111) * _countsPerVolt;
+            var voltage  =  RegisterConverter.Min + (val & 0b01111111) * _voltsPerCount;
 
             if (voltage < Min)
                 voltage = Min;
@@ -96,7 +96,7 @@ namespace LT8277.Converters
                 voltage = Max;
 
             // The order matches the values array Convert expects.
-            return new object[] { voltage, pwmOutSe, oEn, defHighL, wdtOnOff };
+            return new object[] { voltage, pwmOutSel, oEn, defHighL, wdtOnOff };
         }
     }
 }
