@@ -27,7 +27,7 @@ namespace LT8277.Converters
             var param = int.Parse(parameter as string ?? string.Empty);
 
             // a pristine crc nibble doesnt match anything, so we shove back the known value
-            if (param == 3 && LastCrcNibble != (int) (Register & 0xF000) >> 12)
+            if (param == 3 && LastCrcNibble != (Register & 0xF000) >> 12)
             {
                 return LastCrcNibble; 
             }

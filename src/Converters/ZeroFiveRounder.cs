@@ -1,5 +1,4 @@
 using System;
-using System.Windows.Controls;
 
 namespace LT8277.Converters
 {
@@ -11,9 +10,8 @@ namespace LT8277.Converters
         /// </summary>
         public static Double Round(Double value)
         {
-            var v = Convert.ToDouble(value) * 10.0;
-            var final = (v - v%5) / 10.0;
-            return final;
+            var v = value * 10.0;
+            return (v - v%5) / 10.0;
         }
     }
 }

@@ -153,7 +153,7 @@ namespace LT8277.Models
         {
             input &= 0xFFF;
             ushort bit   = 0;
-            ushort crc   = (ushort) 0x9800;    //CRC value is 12bit
+            ushort crc   = 0x9800;    //CRC value is 12bit
             ushort tmp   = (ushort) (input << 3);  // pad for CRC output
 
             for (; bit < 12; bit++)            // do the 12 bit transmission
