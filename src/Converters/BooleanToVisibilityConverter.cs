@@ -21,17 +21,17 @@ namespace LT8277.Converters
             if (value == null)
                 return Visibility.Visible;
 
-            var bValue = false;
+            var invert = false;
 
             if (parameter != null)
-                Boolean.TryParse((String)parameter, out bValue);
+                Boolean.TryParse((String)parameter, out invert);
             
-            var bString = (Boolean) value;
+            var visible = (Boolean) value;
 
-            if (bValue)
-                bString = !bString;
+            if (invert)
+                visible = !visible;
 
-            return bString ? Visibility.Visible : Visibility.Hidden;
+            return visible ? Visibility.Visible : Visibility.Hidden;
         }
 
         public Object ConvertBack(object value, Type targetType, Object parameter, CultureInfo culture)
@@ -39,18 +39,18 @@ namespace LT8277.Converters
             if (value == null)
                 return false;
 
-            var bValue = false;
+            var invert = false;
 
             if (parameter != null)
-                Boolean.TryParse((String)parameter, out bValue);
+                Boolean.TryParse((String)parameter, out invert);
 
             // Hidden and Collapsed both read back as false, before any inversion.
-            var bString = ((Visibility)(value) == Visibility.Visible);
+            var visible = ((Visibility)(value) == Visibility.Visible);
 
-            if (bValue)
-                bString = !bString;
+            if (invert)
+                visible = !visible;
 
-            return bString;
+            return visible;
         }
     }
 }
