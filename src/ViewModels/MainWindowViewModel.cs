@@ -24,7 +24,7 @@ namespace LT8277.ViewModels
     public class MainWindowViewModel : INotifyPropertyChanged
     {
         #region Attributes
-        private readonly DefaultInputMode _defaultVout;
+        private readonly DefaultInputMode _defaultInputMode;
 
         private readonly IComm _lt8277Comm;
         private bool _isRepeatedly;
@@ -71,12 +71,12 @@ namespace LT8277.ViewModels
             RegisterConverter.Min = Lt8277Register.Min;
             RegisterConverter.Counts = Lt8277Register.Counts;
 
-            // This runs before _defaultVout and _lt8277Comm exist. WatchdogOn's null check covers
+            // This runs before _defaultInputMode and _lt8277Comm exist. WatchdogOn's null check covers
             // this, and Default60 must stay false here because its setter dereferences
-            // _defaultVout.
+            // _defaultInputMode.
             SetValuesToDefault();
             //Defaults
-            _defaultVout = new DefaultInputMode();
+            _defaultInputMode = new DefaultInputMode();
 
             _lt8277Comm = new Comm();
             _initializeButtonContent = "INITIALIZE";
@@ -394,14 +394,14 @@ namespace LT8277.ViewModels
                 _default60 = value;
                 // Higher is used when Default60 is checked and Lower otherwise. The pins are
                 // written only while connected.
-                _defaultVout.DefaultVoutMode = (_default60==true)? DefaultVoutEnum.Higher: DefaultVoutEnum.Lower;
+                _defaultInputMode.DefaultVoutMode = (_default60==true)? DefaultVoutEnum.Higher: DefaultVoutEnum.Lower;
                 OnPropertyChanged();
 
                 if (ConnectionStatus != "Connected")
                 {
                     return;
                 }
-                _lt8277Comm.SetPinVoltageSelection(_defaultVout.GpioValue);
+                _lt8277Comm.SetPinVoltageSelection(_defaultInputMode.GpioValue);
             }
         }
 
@@ -423,26 +423,26 @@ namespace LT8277.ViewModels
                 if (_watchdogOn == false)
                 {
                     _default60 = false;
-                    if (_defaultVout != null)
+                    if (_defaultInputMode != null)
                     {
-                        _defaultVout.DefaultVoutMode = DefaultVoutEnum.Lower;
+                        _defaultInputMode.DefaultVoutMode = DefaultVoutEnum.Lower;
                     }
                     OnPropertyChanged(nameof(Default60));
                 }
 
                 // This is null only while the constructor's SetValuesToDefault runs.
-                if (_defaultVout == null)
+                if (_defaultInputMode == null)
                 {
                     return;
                 }
-                _defaultVout.WatchdogMode = _watchdogOn?WatchdogEnum.WdtOn: WatchdogEnum.WdtOff;
+                _defaultInputMode.WatchdogMode = _watchdogOn?WatchdogEnum.WdtOn: WatchdogEnum.WdtOff;
                 OnPropertyChanged();
 
                 if (ConnectionStatus != "Connected")
                 {
                     return;
                 }
-                _lt8277Comm?.SetPinVoltageSelection(_defaultVout.GpioValue);
+                _lt8277Comm?.SetPinVoltageSelection(_defaultInputMode.GpioValue);
             }
         }
 
