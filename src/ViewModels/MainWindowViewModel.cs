@@ -636,11 +636,9 @@ namespace LT8277.ViewModels
 
         private async Task<string> Initialize()
         {
-            var result = string.Empty;
             // Open runs on the thread pool so the window stays responsive. The sketch path is
             // relative: Configuration\ followed by the Sketch ini value.
-            await Task.Run(() => result = _lt8277Comm.Open(Port, BaudRate, $"Configuration\\{_settings.GetValue("", "Sketch")}"));
-            return result;
+            return await Task.Run(() => _lt8277Comm.Open(Port, BaudRate, $"Configuration\\{_settings.GetValue("", "Sketch")}"));
         }
         #endregion
 
